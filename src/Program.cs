@@ -48,16 +48,15 @@ namespace riApp_tool
                             bool wifi_c = false;
                             bool wifi_ing = false;
                             string ssid = "";
-                            int signal = -1;
+                            double signal = -1;
 
                             ssid = manikin.GetParameter("MM linkboxWifiSSID").ObjectValue.ToString();
                             // Only counts as connected when all bits of mask 11 are set in the
                             // state value; any one missing gives false.
                             wifi_c = (int.Parse(manikin.GetParameter("MM linkboxWifiState").ObjectValue.ToString()) & 11) == 11;
-                            // Commas become dots before parsing, yet int.Parse still throws on any
-                            // fractional value, which the surrounding catch reports instead of
-                            // adding the four wifi entries.
-                            signal = int.Parse(manikin.GetParameter("MM linkboxWifiStatus").ObjectValue.ToString().Replace(",", "."));
+                            // Commas become dots before parsing, so a fractional value reads the
+                            // same whichever decimal separator the manikin reports.
+                            signal = double.Parse(manikin.GetParameter("MM linkboxWifiStatus").ObjectValue.ToString().Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
 
                             ret.AddValue("wifi-connected", wifi_c.ToString());
                             ret.AddValue("wifi-connecting", wifi_ing.ToString());
@@ -66,9 +65,9 @@ namespace riApp_tool
                         }
                         catch (Exception ex)
                         {
-                            // A failed read is printed and the loop continues, so the output still
-                            // follows and the exit code stays zero.
-                            Console.WriteLine(ex);
+                            // A failed read is printed to stderr and the loop continues, so the
+                            // output on stdout still follows, parseable, and the exit code stays zero.
+                            Console.Error.WriteLine(ex);
                         }
                     }
                 }

@@ -13,25 +13,26 @@ namespace riApp_tool.Tests
     {
         private readonly string manikins = Directory.CreateTempSubdirectory().FullName;
 
-        private (string output, int exitCode) Run(string state, string signal, params string[] args)
+        private (string output, int exitCode, string error) Run(string state, string signal, params string[] args)
         {
             File.WriteAllText(Path.Combine(manikins, "sim1"),
                 "MM linkboxWifiSSID=Ward A\nMM linkboxWifiState=" + state + "\nMM linkboxWifiStatus=" + signal + "\n");
-            ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true };
+            ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
             start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "riApp-tool.dll"));
             foreach (string arg in args)
                 start.ArgumentList.Add(arg);
             start.Environment["MANIKIN_DIR"] = manikins;
             using Process process = Process.Start(start);
+            var error = process.StandardError.ReadToEndAsync();
             string output = process.StandardOutput.ReadToEnd();
             process.WaitForExit();
-            return (output, process.ExitCode);
+            return (output, process.ExitCode, error.Result);
         }
 
         [Fact]
         public void OnlyAHostPrintsTheUsage()
         {
-            var (output, exitCode) = Run("11", "-58", "sim1");
+            var (output, exitCode, _) = Run("11", "-58", "sim1");
 
             Assert.Contains("riApp-tool <IP> (/xml) <CMD_1>", output);
             Assert.DoesNotContain("\"ip\"", output);
@@ -41,11 +42,11 @@ namespace riApp_tool.Tests
         [Fact]
         public void GetLinkboxWifiPrintsJson()
         {
-            var (output, exitCode) = Run("15", "-58", "sim1", "get-linkbox-wifi");
+            var (output, exitCode, _) = Run("15", "-61,5", "sim1", "get-linkbox-wifi");
 
             ReturnValue ret = Newtonsoft.Json.JsonConvert.DeserializeObject<ReturnValue>(output);
             Assert.Equal("sim1", ret.ip);
-            Assert.Equal(new[] { "wifi-connected=True", "wifi-connecting=False", "wifi-signal=-58", "wifi-ssid=Ward A" },
+            Assert.Equal(new[] { "wifi-connected=True", "wifi-connecting=False", "wifi-signal=-61.5", "wifi-ssid=Ward A" },
                 ret.values.ConvertAll(v => v.Key + "=" + v.Value));
             Assert.Equal(0, exitCode);
         }
@@ -53,7 +54,7 @@ namespace riApp_tool.Tests
         [Fact]
         public void XmlSwitchPrintsUtf8XmlAndAStateMissingAMaskBitIsNotConnected()
         {
-            var (output, exitCode) = Run("9", "-58", "sim1", "/xml", "get-linkbox-wifi");
+            var (output, exitCode, _) = Run("9", "-58", "sim1", "/xml", "get-linkbox-wifi");
 
             Assert.StartsWith("<?xml version=\"1.0\" encoding=\"utf-8\"?>", output);
             Assert.Contains("<Data>\n      <Key>wifi-connected</Key>\n      <Value>False</Value>\n    </Data>", output.Replace("\r\n", "\n"));
@@ -61,20 +62,21 @@ namespace riApp_tool.Tests
         }
 
         [Fact]
-        public void AFractionalSignalPrintsTheErrorAndTheOutputWithoutWifiEntries()
+        public void AFailedReadPrintsTheErrorToStderrAndTheOutputWithoutWifiEntries()
         {
-            var (output, exitCode) = Run("11", "-61,5", "sim1", "get-linkbox-wifi");
+            var (output, exitCode, error) = Run("11", "weak", "sim1", "get-linkbox-wifi");
 
-            Assert.Contains("FormatException", output);
-            Assert.Contains("\"ip\": \"sim1\"", output);
-            Assert.DoesNotContain("wifi-", output);
+            Assert.Contains("FormatException", error);
+            ReturnValue ret = Newtonsoft.Json.JsonConvert.DeserializeObject<ReturnValue>(output);
+            Assert.Equal("sim1", ret.ip);
+            Assert.Empty(ret.values);
             Assert.Equal(0, exitCode);
         }
 
         [Fact]
         public void AHostWithNoManikinExitsWithOne()
         {
-            var (output, exitCode) = Run("11", "-58", "sim2", "get-linkbox-wifi");
+            var (output, exitCode, _) = Run("11", "-58", "sim2", "get-linkbox-wifi");
 
             Assert.Contains("sim2", output);
             Assert.DoesNotContain("\"ip\"", output);
