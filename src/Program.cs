@@ -45,21 +45,21 @@ namespace riApp_tool
                         {
                             // These defaults are only placeholders; none of them reaches the
                             // output, because the entries are added only when every read succeeds.
-                            bool wifi_c = false;
-                            bool wifi_ing = false;
+                            bool wifi_connected = false;
+                            bool wifi_connecting = false;
                             string ssid = "";
                             double signal = -1;
 
                             ssid = manikin.GetParameter("MM linkboxWifiSSID").ObjectValue.ToString();
                             // Only counts as connected when all bits of mask 11 are set in the
                             // state value; any one missing gives false.
-                            wifi_c = (int.Parse(manikin.GetParameter("MM linkboxWifiState").ObjectValue.ToString()) & 11) == 11;
+                            wifi_connected = (int.Parse(manikin.GetParameter("MM linkboxWifiState").ObjectValue.ToString()) & 11) == 11;
                             // Commas become dots before parsing, so a fractional value reads the
                             // same whichever decimal separator the manikin reports.
                             signal = double.Parse(manikin.GetParameter("MM linkboxWifiStatus").ObjectValue.ToString().Replace(",", "."), System.Globalization.CultureInfo.InvariantCulture);
 
-                            ret.AddValue("wifi-connected", wifi_c.ToString());
-                            ret.AddValue("wifi-connecting", wifi_ing.ToString());
+                            ret.AddValue("wifi-connected", wifi_connected.ToString());
+                            ret.AddValue("wifi-connecting", wifi_connecting.ToString());
                             ret.AddValue("wifi-signal", signal.ToString().Replace(",","."));
                             ret.AddValue("wifi-ssid", ssid);
                         }
